@@ -233,9 +233,9 @@ public class frmClientStartupLogon : Form
                     dsXmlConfig = VersionsWebService.GetGroupsDataSet(strConfigFileName);
 
                     checkBoxRememberCredentials.Checked = true;
-                    comboBox1.DataSource = dsXmlConfig;
-                    comboBox1.DisplayMember = "BusinessLayer.CommonName";
-                    comboBox1.ValueMember = "BusinesssLayer.UniqueName";
+                    comboBox1.DataSource = dsXmlConfig.BusinessLayer;
+                    comboBox1.DisplayMember = "CommonName";
+                    comboBox1.ValueMember = "UniqueName";
                 }
                 catch (RemotingException)
                 {
