@@ -233,9 +233,9 @@ public class frmClientStartupLogon : Form
                     dsXmlConfig = VersionsWebService.GetGroupsDataSet(strConfigFileName);
 
                     checkBoxRememberCredentials.Checked = true;
-                    comboBox1.DataSource = dsXmlConfig.BusinessLayer;
                     comboBox1.DisplayMember = "CommonName";
                     comboBox1.ValueMember = "UniqueName";
+                    comboBox1.DataSource = dsXmlConfig.BusinessLayer;
                 }
                 catch (RemotingException)
                 {
