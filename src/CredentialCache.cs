@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -62,7 +63,7 @@ public class CredentialCache
         cache.Save(CacheFileName);
     }
 
-    private static System.Collections.Generic.IEnumerable<XElement> Entries(XDocument cache, string serviceName)
+    private static IEnumerable<XElement> Entries(XDocument cache, string serviceName)
     {
         return cache.Root.Elements("Service").Where(entry => (string)entry.Attribute("Name") == serviceName);
     }
