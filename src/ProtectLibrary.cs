@@ -15,11 +15,11 @@ public class ProtectLibrary
         DataProtection
     }
 
-    private readonly Store _store;
-
+    /// <summary>
+    /// DataProtection is the only store there is.
+    /// </summary>
     public ProtectLibrary(Store store)
     {
-        _store = store;
     }
 
     /// <summary>
