@@ -609,14 +609,21 @@ public class frmClientStartupLogon : Form
         System.TimeSpan mytimeout = new System.TimeSpan(0, 0, 30);
         if (strInstall == "/U") //user is after uninstall
         {
-            System.ServiceProcess.ServiceController sc = new ServiceController("SolriVex Outlook Message Broker");
-            if (sc.Status.Equals(ServiceControllerStatus.Running))
+            try
             {
-                sc.Stop();
+                System.ServiceProcess.ServiceController sc = new ServiceController("SolriVex Outlook Message Broker");
+                if (sc.Status.Equals(ServiceControllerStatus.Running))
+                {
+                    sc.Stop();
+                }
+                sc.WaitForStatus(ServiceControllerStatus.Stopped, mytimeout);
+                AssemblyInstaller ai = new AssemblyInstaller(strLMServiceDirectory, commandlines);
+                ai.Uninstall(mySavedState);
             }
-            sc.WaitForStatus(ServiceControllerStatus.Stopped, mytimeout);
-            AssemblyInstaller ai = new AssemblyInstaller(strLMServiceDirectory, commandlines);
-            ai.Uninstall(mySavedState);
+            catch (System.InvalidOperationException)
+            {
+                //the service is not installed: there is nothing to uninstall
+            }
             return 1;
         }
         else
@@ -930,8 +937,8 @@ public class frmClientStartupLogon : Form
             catch (Exception ex)
             {
                 Asm = null;
-                sr.Close();
-                stream.Close();
+                sr?.Close();
+                stream?.Close();
                 throw new ApplicationStartupException(ex.Message);
 
             }
@@ -1096,8 +1103,8 @@ public class frmClientStartupLogon : Form
             catch (Exception ex)
             {
                 Asm = null;
-                sr.Close();
-                stream.Close();
+                sr?.Close();
+                stream?.Close();
                 throw new ApplicationStartupException(ex.Message);
 
             }
