@@ -100,8 +100,8 @@ public class frmClientStartupLogon : Form
         {
             var devSettings = new SolriVex.Common.DevelopmentSettings();
             var ClientStartupConfigPath = devSettings.ClientStartupConfigPath;
-            var defaultFolder = xmlPath + @"\SolriVex.Location.Config";
-            var filePath = ClientStartupConfigPath ?? defaultFolder;
+            var defaultConfigFile = xmlPath + @"\SolriVex.Location.Config";
+            var filePath = ClientStartupConfigPath ?? defaultConfigFile;
 
             dsXmlLocation.ReadXml(filePath);
             foreach (SolriVexLocation.ClientRecordRow Row in dsXmlLocation.ClientRecord)
@@ -314,7 +314,7 @@ public class frmClientStartupLogon : Form
         this.txtUsername.Name = "txtUsername";
         this.txtUsername.Size = new System.Drawing.Size(200, 20);
         this.txtUsername.TabIndex = 4;
-        this.txtUsername.KeyUp += new System.Windows.Forms.KeyEventHandler(this.KeyUp);
+        this.txtUsername.KeyUp += new System.Windows.Forms.KeyEventHandler(this.Control_KeyUp);
         // 
         // txtPassword
         // 
@@ -323,7 +323,7 @@ public class frmClientStartupLogon : Form
         this.txtPassword.Properties.PasswordChar = '*';
         this.txtPassword.Size = new System.Drawing.Size(200, 20);
         this.txtPassword.TabIndex = 5;
-        this.txtPassword.KeyUp += new System.Windows.Forms.KeyEventHandler(this.KeyUp);
+        this.txtPassword.KeyUp += new System.Windows.Forms.KeyEventHandler(this.Control_KeyUp);
         // 
         // lblPassword
         // 
@@ -361,7 +361,7 @@ public class frmClientStartupLogon : Form
         this.comboBox1.Size = new System.Drawing.Size(216, 21);
         this.comboBox1.TabIndex = 1;
         this.comboBox1.SelectedValueChanged += new System.EventHandler(this.comboBox1_SelectedValueChanged);
-        this.comboBox1.KeyUp += new System.Windows.Forms.KeyEventHandler(this.KeyUp);
+        this.comboBox1.KeyUp += new System.Windows.Forms.KeyEventHandler(this.Control_KeyUp);
         // 
         // lblDatabase
         // 
@@ -379,7 +379,7 @@ public class frmClientStartupLogon : Form
         this.rbWindowsAuthentication.Size = new System.Drawing.Size(144, 24);
         this.rbWindowsAuthentication.TabIndex = 2;
         this.rbWindowsAuthentication.Text = "Windows Authentication";
-        this.rbWindowsAuthentication.KeyUp += new System.Windows.Forms.KeyEventHandler(this.KeyUp);
+        this.rbWindowsAuthentication.KeyUp += new System.Windows.Forms.KeyEventHandler(this.Control_KeyUp);
         this.rbWindowsAuthentication.CheckedChanged += new System.EventHandler(this.rbWindowsAuthentication_CheckedChanged);
         // 
         // rbUserAuthentication
@@ -391,7 +391,7 @@ public class frmClientStartupLogon : Form
         this.rbUserAuthentication.TabIndex = 3;
         this.rbUserAuthentication.TabStop = true;
         this.rbUserAuthentication.Text = "User Authentication";
-        this.rbUserAuthentication.KeyUp += new System.Windows.Forms.KeyEventHandler(this.KeyUp);
+        this.rbUserAuthentication.KeyUp += new System.Windows.Forms.KeyEventHandler(this.Control_KeyUp);
         this.rbUserAuthentication.CheckedChanged += new System.EventHandler(this.rbUserAuthentication_CheckedChanged);
         // 
         // btnCancel
@@ -404,7 +404,7 @@ public class frmClientStartupLogon : Form
         this.btnCancel.TabIndex = 11;
         this.btnCancel.Text = "&Cancel";
         this.btnCancel.Click += new System.EventHandler(this.btnCancel_Click);
-        this.btnCancel.KeyUp += new System.Windows.Forms.KeyEventHandler(this.KeyUp);
+        this.btnCancel.KeyUp += new System.Windows.Forms.KeyEventHandler(this.Control_KeyUp);
         // 
         // btnOK
         // 
@@ -415,7 +415,7 @@ public class frmClientStartupLogon : Form
         this.btnOK.TabIndex = 10;
         this.btnOK.Text = "&OK";
         this.btnOK.Click += new System.EventHandler(this.btnOK_Click);
-        this.btnOK.KeyUp += new System.Windows.Forms.KeyEventHandler(this.KeyUp);
+        this.btnOK.KeyUp += new System.Windows.Forms.KeyEventHandler(this.Control_KeyUp);
         // 
         // lblCopyright
         // 
@@ -690,9 +690,9 @@ public class frmClientStartupLogon : Form
             strDateRange = "Copyright © " + firstYear;
         }
 
-        string strCopyrightUnicode = "\n\nWarning: This computer program is protected by copyright law. Unauthorised reproduction or distribution of this program or any portion of it may result in severe civil and criminal penalties.";
+        string strCopyrightWarning = "\n\nWarning: This computer program is protected by copyright law. Unauthorised reproduction or distribution of this program or any portion of it may result in severe civil and criminal penalties.";
 
-        strDateRange = $"{strDateRange} SolriVex Pty Ltd. All rights reserved. {strCopyrightUnicode}";
+        strDateRange = $"{strDateRange} SolriVex Pty Ltd. All rights reserved. {strCopyrightWarning}";
         lblCopyright.Text = $"{strDateRange}";
     }
 
@@ -747,12 +747,12 @@ public class frmClientStartupLogon : Form
     private string HashPasswordForStoringInConfigFile(string password)
     {
         var passwordBytes = Encoding.UTF8.GetBytes(password);
-        byte[] clearTextPasswordBytesWithSaltBytes = System.Security.Cryptography.SHA1.Create().ComputeHash(passwordBytes);
+        byte[] hashedPasswordBytes = System.Security.Cryptography.SHA1.Create().ComputeHash(passwordBytes);
 
         var hashedPasswordForStoringInConfigFile = "";
-        for (int i = 0; i < clearTextPasswordBytesWithSaltBytes.Length; i++)
+        for (int i = 0; i < hashedPasswordBytes.Length; i++)
         {
-            hashedPasswordForStoringInConfigFile += clearTextPasswordBytesWithSaltBytes[i].ToString("x2").ToUpperInvariant();
+            hashedPasswordForStoringInConfigFile += hashedPasswordBytes[i].ToString("x2").ToUpperInvariant();
         }
         return hashedPasswordForStoringInConfigFile;
     }
@@ -974,9 +974,9 @@ public class frmClientStartupLogon : Form
                         intPos3 = strLine.IndexOf("\"", intPos2);
                         strTypeName = strLine.Substring(intPos1 + 6, intPos2 - (intPos1 + 6)).Trim();
                         string[] strName = strTypeName.Split('.');
-                        string strNameSpace = strName[strName.Length - 1];
+                        string strClassName = strName[strName.Length - 1];
                         strObjURI = strLine.Substring(intPos2 + 2, intPos3 - (intPos2 + 2)).Trim().Trim('\t');
-                        RemotingConfiguration.RegisterWellKnownClientType(new WellKnownClientTypeEntry(strTypeName, strObjURI, strURL + "/" + strNameSpace + ".rem"));
+                        RemotingConfiguration.RegisterWellKnownClientType(new WellKnownClientTypeEntry(strTypeName, strObjURI, strURL + "/" + strClassName + ".rem"));
                     }
                 }
                 catch
@@ -1199,7 +1199,7 @@ public class frmClientStartupLogon : Form
         Directory.CreateDirectory(strDirectory);
     }
 
-    private void KeyUp(object sender, KeyEventArgs e)
+    private void Control_KeyUp(object sender, KeyEventArgs e)
     {
         if (e.KeyCode == Keys.F2)
         {
