@@ -67,8 +67,7 @@ public class frmClientStartupLogon : Form
         {
             try
             {
-                string s = null;
-                s = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\NET Framework Setup\\NDP\\v1.1.4322").GetValue("SP").ToString();
+                string s = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\NET Framework Setup\\NDP\\v1.1.4322").GetValue("SP").ToString();
                 if (s == null || int.Parse(s) < 1)
                 {
 
@@ -557,7 +556,7 @@ public class frmClientStartupLogon : Form
                     }
                     else
                     {
-                        strTmp = args[0].ToLower().ToString();
+                        strTmp = args[0].ToLower();
                         if (strTmp.Substring(0, 2) == "/v")
                         {
                             strVersions = "/v" + System.Reflection.AssemblyName.GetAssemblyName(System.Reflection.Assembly.GetExecutingAssembly().Location).Version.Major.ToString() + "." + System.Reflection.AssemblyName.GetAssemblyName(System.Reflection.Assembly.GetExecutingAssembly().Location).Version.Minor.ToString() + "." + System.Reflection.AssemblyName.GetAssemblyName(System.Reflection.Assembly.GetExecutingAssembly().Location).Version.Build.ToString();
@@ -693,7 +692,7 @@ public class frmClientStartupLogon : Form
         string strCopyrightWarning = "\n\nWarning: This computer program is protected by copyright law. Unauthorised reproduction or distribution of this program or any portion of it may result in severe civil and criminal penalties.";
 
         strDateRange = $"{strDateRange} SolriVex Pty Ltd. All rights reserved. {strCopyrightWarning}";
-        lblCopyright.Text = $"{strDateRange}";
+        lblCopyright.Text = strDateRange;
     }
 
     private void rbWindowsAuthentication_CheckedChanged(object sender, EventArgs e)
